@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jypeli;
+using Xunit;
+using Keys = Microsoft.Xna.Framework.Input.Keys;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs a game frame by frame, presses keys through MonoGame's keyboard and reads private fields.</summary>
+static class Apu
+{
+    private static readonly MethodInfo asetaNappaimet =
+        typeof(Microsoft.Xna.Framework.Input.Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+
+    /// <summary>Holds the keys down for the given number of frames, then lets them go for one.</summary>
+    public static void Paina(Game peli, int ruutuja, params Keys[] nappaimet)
+    {
+        asetaNappaimet.Invoke(null, new object[] { nappaimet.ToList() });
+        Aja(peli, ruutuja);
+        asetaNappaimet.Invoke(null, new object[] { new List<Keys>() });
+        peli.RunOneFrame();
+    }
+
+    public static void Paina(Game peli, params Keys[] nappaimet) => Paina(peli, 1, nappaimet);
+
+    public static void Aja(Game peli, int ruutuja)
+    {
+        for (int i = 0; i < ruutuja; i++) peli.RunOneFrame();
+    }
+
+    public static T Lue<T>(object olio, string nimi) => (T)Kentta(olio, nimi).GetValue(olio);
+
+    public static void Aseta(object olio, string nimi, object arvo) => Kentta(olio, nimi).SetValue(olio, arvo);
+
+    private static FieldInfo Kentta(object olio, string nimi) =>
+        olio.GetType().GetField(nimi, BindingFlags.NonPublic | BindingFlags.Instance);
+
+    public static IEnumerable<T> Pelissa<T>(Game peli) => peli.Objects.OfType<T>();
+}
