@@ -448,7 +448,7 @@ public class Muistipeli : Game
     private int LataaKuvat()
     {
         List<string> tiedostot = new List<string>();
-        string[] kansiot = Directory.GetFiles("Content\\" + korttisarja);
+        string[] kansiot = Directory.GetFiles(Path.Combine("Content", korttisarja));
 
         return kansiot.Length;
     }
