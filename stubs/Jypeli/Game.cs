@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using FontStashSharp;
 using Jypeli.Controls;
 using Jypeli.Widgets;
@@ -105,6 +106,17 @@ namespace Jypeli
         }
 
         internal virtual void UpdatePhysics(double dt) { }
+
+        /// <summary>
+        /// MonoGame shuts sound down with its game but keeps its flag that sound is ready; clearing
+        /// the flag lets the next game in this process start sound again.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            FieldInfo state = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            state?.SetValue(null, Enum.ToObject(state.FieldType, 0));
+        }
 
         protected override void LoadContent()
         {
