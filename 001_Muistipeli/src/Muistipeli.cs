@@ -202,6 +202,7 @@ public class Muistipeli : Game
 
             i++;
         }
+        TouchPanel.Listen(ButtonState.Pressed, MaaraValittu, null, montakoKuvaa);
 
 
         ValikonOhjaimet();
@@ -472,6 +473,7 @@ public class Muistipeli : Game
         Keyboard.Listen(Key.Up, ButtonState.Pressed, KortinValinta, null, Suunta.Ylos);
         Keyboard.Listen(Key.Down, ButtonState.Pressed, KortinValinta, null, Suunta.Alas);
         Keyboard.Listen(Key.Space, ButtonState.Pressed, KaannaKortti, null);
+        TouchPanel.Listen(ButtonState.Pressed, KortinValinta, null);
         // Escape during a game returns to the menu, which clears the board without ending the
         // round.
         Keyboard.Listen(Key.Escape, ButtonState.Pressed, Valikko, null);
