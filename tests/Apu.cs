@@ -33,6 +33,9 @@ static class Apu
 
     public static void Aseta(object olio, string nimi, object arvo) => Kentta(olio, nimi).SetValue(olio, arvo);
 
+    public static object Kutsu(object olio, string nimi, params object[] parametrit) =>
+        olio.GetType().GetMethod(nimi, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(olio, parametrit);
+
     private static FieldInfo Kentta(object olio, string nimi) =>
         olio.GetType().GetField(nimi, BindingFlags.NonPublic | BindingFlags.Instance);
 
