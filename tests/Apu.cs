@@ -13,19 +13,26 @@ static class Apu
     private static readonly MethodInfo asetaNappaimet =
         typeof(Microsoft.Xna.Framework.Input.Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
 
-    /// <summary>Holds the keys down for the given number of frames, then lets them go for one.</summary>
-    public static void Paina(Game peli, int ruutuja, params Keys[] nappaimet)
+    /// <summary>Holds these keys, and no others, down for the given number of frames.</summary>
+    public static void Pida(Game peli, int ruutuja, params Keys[] nappaimet)
     {
         asetaNappaimet.Invoke(null, new object[] { nappaimet.ToList() });
         Aja(peli, ruutuja);
-        asetaNappaimet.Invoke(null, new object[] { new List<Keys>() });
-        peli.RunOneFrame();
+    }
+
+    /// <summary>Holds the keys down for the given number of frames, then lets them go for one.</summary>
+    public static void Paina(Game peli, int ruutuja, params Keys[] nappaimet)
+    {
+        Pida(peli, ruutuja, nappaimet);
+        Pida(peli, 1);
     }
 
     public static void Paina(Game peli, params Keys[] nappaimet) => Paina(peli, 1, nappaimet);
 
+    /// <summary>Runs frames of exactly one update each: a late frame does not catch up with more.</summary>
     public static void Aja(Game peli, int ruutuja)
     {
+        peli.MaxElapsedTime = peli.TargetElapsedTime;
         for (int i = 0; i < ruutuja; i++) peli.RunOneFrame();
     }
 

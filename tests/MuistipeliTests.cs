@@ -14,11 +14,11 @@ public class MuistipeliTests
     private static Muistipeli.Muistipeli Kierros(string tagi)
     {
         var peli = new Muistipeli.Muistipeli();
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         peli.KorttisarjaValittu(Apu.Pelissa<GameObject>(peli).Single());
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         peli.MaaraValittu(Apu.Pelissa<GameObject>(peli).Single(o => !(o is Widget) && o.Tag.ToString() == tagi), 10);
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         return peli;
     }
 
@@ -43,14 +43,14 @@ public class MuistipeliTests
     public void ValikossaSarjanKuvaVaihtuuKursorinAlla()
     {
         using var peli = new Muistipeli.Muistipeli();
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         GameObject sarja = Assert.Single(Apu.Pelissa<GameObject>(peli));
         Assert.Equal("elaimet", sarja.Tag);
         XnaMouse.SetPosition(512, 313);
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         Assert.Same(peli.LoadTexture("elaimet_"), sarja.Image.Texture);
         XnaMouse.SetPosition(10, 10);
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         Assert.Same(peli.LoadTexture("elaimet"), sarja.Image.Texture);
 
         bool lopetti = false;
@@ -63,9 +63,9 @@ public class MuistipeliTests
     public void SarjanValintaKysyyKorttienMaaran()
     {
         using var peli = new Muistipeli.Muistipeli();
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         peli.KorttisarjaValittu(Apu.Pelissa<GameObject>(peli).Single());
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         Assert.Contains(Apu.Pelissa<Label>(peli), l => l.Text == "Kuinka monta korttia?");
         Assert.Equal(new[] { "4", "2", "1" }, Apu.Pelissa<GameObject>(peli).Where(o => !(o is Widget)).Select(o => o.Tag));
         Assert.Equal(10, Apu.Kutsu(peli, "LataaKuvat"));
@@ -229,7 +229,7 @@ public class MuistipeliTests
         Apu.Lue<IntMeter>(peli, "pelaajan1Pisteet").Value = 1;
         Apu.Lue<IntMeter>(peli, "pelaajan2Pisteet").Value = 1;
         peli.KaikkiLoydetty();
-        peli.RunOneFrame();
+        Apu.Aja(peli, 1);
         Assert.Equal("Peli päättyi\nTasapeli! ", Apu.Lue<string>(Apu.Pelissa<MessageWindow>(peli).Single(), "message"));
         Apu.Paina(peli, Keys.Enter);
         Assert.Contains(Apu.Pelissa<Label>(peli), l => l.Shown == "Pelaaja 1 voitot: 0");
