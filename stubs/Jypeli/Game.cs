@@ -306,7 +306,6 @@ namespace Jypeli
     public class Camera
     {
         private readonly Level level;
-        internal Vector Position;
         internal double Zoom = 1.0;
 
         internal Camera(Level level)
@@ -317,12 +316,11 @@ namespace Jypeli
         /// <summary>World origin in the middle of the window, scaled so that the whole level shows.</summary>
         public void ZoomToLevel()
         {
-            Position = new Vector(0, 0);
             Zoom = Math.Min(Game.Screen.Width / level.Width, Game.Screen.Height / level.Height);
         }
 
-        internal Vector ToScreen(Vector world) => (world - Position) * Zoom;
+        internal Vector ToScreen(Vector world) => world * Zoom;
 
-        internal Vector ToWorld(Vector screen) => screen / Zoom + Position;
+        internal Vector ToWorld(Vector screen) => screen / Zoom;
     }
 }
