@@ -83,8 +83,11 @@ namespace Jypeli
         /// <summary>Removes every object, widget, effect, message and star, stops every timer and drops every listener.</summary>
         public void ClearAll()
         {
-            foreach (GameObject obj in Objects) obj.InGame = false;
-            foreach (GameObject obj in Objects) obj.LeftGame(this);
+            foreach (GameObject obj in Objects)
+            {
+                obj.InGame = false;
+                obj.LeftGame(this);
+            }
             Objects.Clear();
             joining.Clear();
             leaving.Clear();
