@@ -234,6 +234,26 @@ public class PeliTests
     }
 
     [Fact]
+    public void OsunutSpecialEiMyohemminRajaytaUuttaSpecialia()
+    {
+        using var peli = Aloita();
+        PhysicsObject alus2 = Eteen(peli, Alus(peli, 2));
+        Apu.Paina(peli, Keys.LeftShift, Keys.RightControl);
+        Apu.Aja(peli, 12);
+        Assert.Empty(Kappaleet(peli, "alus1special"));
+        Assert.Empty(Kappaleet(peli, "alus2special"));
+
+        // New specials fly past everything while the first ones' 1.5 s run out.
+        alus2.Position = new Vector(0, -300);
+        Apu.Paina(peli, Keys.LeftShift, Keys.RightControl);
+        Apu.Aja(peli, 80);
+        Assert.Single(Kappaleet(peli, "alus1special"));
+        Assert.Single(Kappaleet(peli, "alus2special"));
+        Assert.True(Apu.Lue<bool>(peli, "p1specialkentalla"));
+        Assert.True(Apu.Lue<bool>(peli, "p2specialkentalla"));
+    }
+
+    [Fact]
     public void NollaHealthVoittaaEranJaAlusPalaaKolmenSekunninPaasta()
     {
         using var peli = Aloita();

@@ -948,8 +948,8 @@ public class Peli : PhysicsGame
             // While this flag is set, no further charge or launch is possible. Only the matching
             // Rajayta method clears it.
             p1specialkentalla = true;
-            // The special explodes after specialLifeTime (1.5 s) even if it hits nothing.
-            Timer.SingleShot(specialLifeTime, ()=>Rajaytap1Special(ammus));
+            // The special explodes after specialLifeTime (1.5 s) if it has not hit anything.
+            Timer.SingleShot(specialLifeTime, ()=>{ if (!ammus.IsDestroyed) Rajaytap1Special(ammus); });
             // After firing, the charge drops to 1, not back to the starting 5.
             p1specialTeho.Value = 1;
         }
@@ -976,7 +976,7 @@ public class Peli : PhysicsGame
             Vector speceialiNopeus = Vector.FromLengthAndAngle(specialNopeus, suunta);
             ammus.Hit(speceialiNopeus);
             p2specialkentalla = true;
-            Timer.SingleShot(specialLifeTime, () => Rajaytap2Special(ammus));
+            Timer.SingleShot(specialLifeTime, () => { if (!ammus.IsDestroyed) Rajaytap2Special(ammus); });
             
             p2specialTeho.Value = 1;
         }

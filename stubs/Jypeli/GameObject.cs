@@ -10,7 +10,6 @@ namespace Jypeli
     {
         internal int Layer;
         internal bool InGame;
-        internal bool IsDestroyed;
         internal double Age;
 
         public GameObject(double width, double height) : this(width, height, Shape.Rectangle) { }
@@ -35,6 +34,9 @@ namespace Jypeli
         public bool IsVisible { get; set; } = true;
         public bool IsUpdated { get; set; }
         public TimeSpan MaximumLifetime { get; set; } = TimeSpan.MaxValue;
+
+        /// <summary>Set by Destroy, and kept after the object has left the game.</summary>
+        public bool IsDestroyed { get; private set; }
 
         public Vector Position
         {
