@@ -272,6 +272,17 @@ public class PeliTests
         Assert.True(alus2.InGame);
         Assert.Equal(new Vector(peli.Level.Right - 20, 0), alus2.Position);
         Assert.Equal(10, Health(peli, 2).Value);
+
+        // Player 2 dies a second after player 1: each death scores once, and player 1's ship is
+        // still back three seconds after its own.
+        PhysicsObject alus1 = Alus(peli, 1);
+        Health(peli, 1).Value = 0;
+        Apu.Aja(peli, 60);
+        Health(peli, 2).Value = 0;
+        Assert.Equal(2, Apu.Lue<IntMeter>(peli, "p1Pisteet").Value);
+        Assert.Equal(1, Apu.Lue<IntMeter>(peli, "p2Pisteet").Value);
+        Apu.Aja(peli, 125);
+        Assert.True(alus1.InGame);
     }
 
     [Fact]

@@ -1005,11 +1005,11 @@ public class Peli : PhysicsGame
 
 
     /// <summary>
-    /// For each player whose health is 0 or less, the opponent scores, the ship is destroyed, and
-    /// its respawn timer is started for one timeout.
+    /// For each player whose health is 0 or less and whose ship is not already waiting to respawn,
+    /// the opponent scores, the ship is destroyed, and its respawn timer is started for one timeout.
     /// </summary>
     private void Voitto() {
-        if ((double)p2healthmittari <= 0)
+        if ((double)p2healthmittari <= 0 && !reSpawnTimer2.Enabled)
         {
             MessageDisplay.TextColor = p1Color;
             MessageDisplay.Add("Pelaaja 1 voitti erän!");
@@ -1019,7 +1019,7 @@ public class Peli : PhysicsGame
             reSpawnTimer2.Start(1);
             
         }
-        if ((double)p1healthmittari <= 0)
+        if ((double)p1healthmittari <= 0 && !reSpawnTimer1.Enabled)
         {
             MessageDisplay.TextColor = p2Color;
             MessageDisplay.Add("Pelaaja 2 voitti erän!");

@@ -161,6 +161,9 @@ namespace Jypeli
         public double Interval { get; set; } = 1.0;
         public event Action Timeout;
 
+        /// <summary>Whether it runs: from Start until its last Timeout, or until the game clears its timers.</summary>
+        public bool Enabled => Game.Instance.Timers.Contains(this);
+
         /// <summary>Repeats until the game clears its timers.</summary>
         public void Start() => Start(-1);
 
