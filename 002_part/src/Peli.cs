@@ -291,7 +291,7 @@ public class Peli : PhysicsGame
         AddCollisionHandler(oikeaReuna, ReunaanOsuu);
         Add(oikeaReuna);
 
-        ylaReuna = PhysicsObject.CreateStaticObject(resolutionY+500, 5);
+        ylaReuna = PhysicsObject.CreateStaticObject(resolutionX+500, 5);
         ylaReuna.IgnoresPhysicsLogics = true;
         ylaReuna.Color = Color.White;
         ylaReuna.Y = resolutionY / 2 + reunanetaisyysruudusta;
@@ -303,7 +303,7 @@ public class Peli : PhysicsGame
         AddCollisionHandler(ylaReuna, ReunaanOsuu);
         Add(ylaReuna);
 
-        alaReuna = PhysicsObject.CreateStaticObject(resolutionY+500, 5);
+        alaReuna = PhysicsObject.CreateStaticObject(resolutionX+500, 5);
         alaReuna.IgnoresPhysicsLogics = true;
         alaReuna.Color = Color.White;
         alaReuna.Y = -(resolutionY / 2)-reunanetaisyysruudusta;
