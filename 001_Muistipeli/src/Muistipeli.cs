@@ -179,14 +179,17 @@ public class Muistipeli : Game
         Add(korttienMaaraKysymys);
 
         GameObject vahan = new GameObject(vahanImage.Width, vahanImage.Height);
+        vahan.Image = vahanImage;
         vahan.Tag = "4";
         valikonKohdat.Add(vahan); 
 
         GameObject sopivasti = new GameObject(sopivastiImage.Width, sopivastiImage.Height);
+        sopivasti.Image = sopivastiImage;
         sopivasti.Tag = "2";
         valikonKohdat.Add(sopivasti);
 
         GameObject paljon = new GameObject(paljonImage.Width, paljonImage.Height);
+        paljon.Image = paljonImage;
         paljon.Tag = "1";
         valikonKohdat.Add(paljon);
 
