@@ -115,10 +115,10 @@ public class Muistipeli : Game
         elain.Y = elain.Height / 2 + 10;
         valikonKohdat.Add(elain);
 
-        foreach (GameObject or in valikonKohdat)
+        foreach (GameObject valikonKohta in valikonKohdat)
         {
-            Add(or);
-            Mouse.ListenOn(or, MouseButton.Left, ButtonState.Pressed, KorttisarjaValittu, null, or);
+            Add(valikonKohta);
+            Mouse.ListenOn(valikonKohta, MouseButton.Left, ButtonState.Pressed, KorttisarjaValittu, null, valikonKohta);
         }
 
         ValikonOhjaimet();
@@ -195,13 +195,13 @@ public class Muistipeli : Game
 
 
         int i = 0;
-        foreach (GameObject or in valikonKohdat)
+        foreach (GameObject valikonKohta in valikonKohdat)
         {
-            Add(or);
+            Add(valikonKohta);
             // The options are stacked downward from the top, spaced by their height plus 20, with
             // roughly centered offsets.
-            or.Position = new Vector(0.0, valikonKohdat.Count * (or.Height / 2) - ((or.Height + 20) * i) - 10);
-            Mouse.ListenOn(or, MouseButton.Left, ButtonState.Pressed, MaaraValittu, null, or, montakoKuvaa);
+            valikonKohta.Position = new Vector(0.0, valikonKohdat.Count * (valikonKohta.Height / 2) - ((valikonKohta.Height + 20) * i) - 10);
+            Mouse.ListenOn(valikonKohta, MouseButton.Left, ButtonState.Pressed, MaaraValittu, null, valikonKohta, montakoKuvaa);
 
             i++;
         }
@@ -251,7 +251,7 @@ public class Muistipeli : Game
         // The column count is about 1.5 times the square root of the card count, which gives a
         // wide grid. Example: 20 cards gives Sqrt = 4, then Floor(6.0) = 6 columns and Ceiling(20
         // / 6) = 4 rows, leaving 4 empty slots in the last row.
-        montakoSaraketta = (int)Math.Sqrt((double)montakoKorttia);
+        montakoSaraketta = (int)Math.Sqrt(montakoKorttia);
         montakoSaraketta = (int)Math.Floor(1.5 * montakoSaraketta);
         montakoRivia = (int)Math.Ceiling((double)montakoKorttia / (double)montakoSaraketta);
 
@@ -283,7 +283,7 @@ public class Muistipeli : Game
     public void LisaaPiilotusajastin()
     {
         piilotusAjastin = new Timer();
-        piilotusAjastin.Interval = 2.0;
+        piilotusAjastin.Interval = aikaaEnnenPiilottamista;
         piilotusAjastin.Timeout += PiilotaKaannetyt;
     }
 
@@ -451,10 +451,9 @@ public class Muistipeli : Game
     /// <returns>Montako kuvaa on kuvasarjassa</returns>
     private int LataaKuvat()
     {
-        List<string> tiedostot = new List<string>();
-        string[] kansiot = Directory.GetFiles(Path.Combine("Content", korttisarja));
+        string[] tiedostot = Directory.GetFiles(Path.Combine("Content", korttisarja));
 
-        return kansiot.Length;
+        return tiedostot.Length;
     }
 
     /// <summary>
@@ -498,7 +497,6 @@ public class Muistipeli : Game
     {
         korostettavaKortti = TarkistaKortinNro(korostettavaKortti);
         highlighter.Position = new Vector(KortinX(korostettavaKortti.Sarake), KortinY(korostettavaKortti.Rivi));
-        Kortti.PuoliEsilla puoli = kortit[korostettavaKortti.Rivi, korostettavaKortti.Sarake].KumpiPuoliEsilla();
 
         korostettuKortti = korostettavaKortti;
         
