@@ -481,7 +481,6 @@ public class Peli : PhysicsGame
             kaasuttelu = Vector.FromLengthAndAngle(alus2nopeus, suunta);
         }
                 
-        double deg = suunta.Degrees;
         alus.Push(kaasuttelu);
         alus.Animation.Resume();
         if (alus.Tag.ToString() == "alus1") {
@@ -547,15 +546,14 @@ public class Peli : PhysicsGame
         // characters long.
         if (kohde.Tag.ToString() != "galaksi")
         {
-        string AmmusTag=ammus.Tag.ToString();
+        string ammuksenTag=ammus.Tag.ToString();
         string kohdeTag=kohde.Tag.ToString();
         // Character 4 of the bullet tag is the owner digit. A matching digit in the target means
         // the bullet hit its own ship, and that hit is ignored. Asteroid and pickup tags have a
         // letter at index 4, so they always count as hits. Exhaust dots ("ajopiste") are skipped.
         // Any target tag must be at least 5 characters long.
-        if ((AmmusTag[4]!=kohdeTag[4])&&kohde.Tag.ToString()!="ajopiste")
+        if ((ammuksenTag[4]!=kohdeTag[4])&&kohde.Tag.ToString()!="ajopiste")
         {
-            string ammuksenTag = ammus.Tag.ToString();
             // Index 5 is 's' for "alusNspecial" and 'a' for "alusNammus".
             if(ammuksenTag[5]=='s')
                 {
@@ -923,7 +921,7 @@ public class Peli : PhysicsGame
         {
             // Player 1's special size is the charge divided by 3; player 2's below is divided by
             // 2.
-            PhysicsObject ammus = new PhysicsObject((double)p1specialTeho/3, (double) p1specialTeho/3);
+            PhysicsObject ammus = new PhysicsObject(p1specialTeho/3, p1specialTeho/3);
             ammus.Shape = Shape.Circle;
             ammus.Color = p1Color;
             ammus.X = alus.X;
@@ -955,7 +953,7 @@ public class Peli : PhysicsGame
         }
         if(alus.Tag.ToString()=="alus2" && !p2specialkentalla)
         {
-            PhysicsObject ammus = new PhysicsObject((double)p2specialTeho / 2, (double)p2specialTeho / 2);
+            PhysicsObject ammus = new PhysicsObject(p2specialTeho / 2, p2specialTeho / 2);
             ammus.Shape = Shape.Circle;
             ammus.Color = p2Color;
             ammus.X = alus.X;
@@ -1009,7 +1007,7 @@ public class Peli : PhysicsGame
     /// the opponent scores, the ship is destroyed, and its respawn timer is started for one timeout.
     /// </summary>
     private void Voitto() {
-        if ((double)p2healthmittari <= 0 && !reSpawnTimer2.Enabled)
+        if (p2healthmittari <= 0 && !reSpawnTimer2.Enabled)
         {
             MessageDisplay.TextColor = p1Color;
             MessageDisplay.Add("Pelaaja 1 voitti erän!");
@@ -1019,7 +1017,7 @@ public class Peli : PhysicsGame
             reSpawnTimer2.Start(1);
             
         }
-        if ((double)p1healthmittari <= 0 && !reSpawnTimer1.Enabled)
+        if (p1healthmittari <= 0 && !reSpawnTimer1.Enabled)
         {
             MessageDisplay.TextColor = p2Color;
             MessageDisplay.Add("Pelaaja 2 voitti erän!");
